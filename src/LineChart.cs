@@ -444,11 +444,9 @@ namespace PELBEZA.Controls.LineChart
                     break;
                 case NotifyCollectionChangedAction.Move:
                     break;
-                // Reset is handled through e.OldItems here.
+                // A Reset event carries no OldItems, so there is nothing to detach here.
                 case NotifyCollectionChangedAction.Reset:
                     pRenderThread.Enqueue(new LineChartRenderThread.RenderCommand(LinesBitmapRenderCore, RenderCommandKind.RefreshRender));
-                    foreach (LineChartItem jItem in e.OldItems)
-                        jItem.PropertyChanged -= item_PropertyChanged;
                     break;
                 default:
                     break;
@@ -528,10 +526,20 @@ namespace PELBEZA.Controls.LineChart
                     case NotifyCollectionChangedAction.Add:
                         if (SelectedVerticalAxis == null)
                             SelectedVerticalAxis = VerticalAxis[0];
+                        if (e.NewItems.Count > 0)
+                        {
+                            foreach (LineChartAxis jAxis in e.NewItems)
+                                jAxis.PropertyChanged += Axis_PropertyChanged;
+                        }
                         break;
                     case NotifyCollectionChangedAction.Remove:
                         if (VerticalAxis.Count == 0 && SelectedVerticalAxis != null)
                             SelectedVerticalAxis = null;
+                        if (e.OldItems.Count > 0)
+                        {
+                            foreach (LineChartAxis jAxis in e.OldItems)
+                                jAxis.PropertyChanged -= Axis_PropertyChanged;
+                        }
                         break;
                     case NotifyCollectionChangedAction.Reset:
                         if (VerticalAxis.Count == 0 && SelectedVerticalAxis != null)
@@ -593,7 +601,7 @@ namespace PELBEZA.Controls.LineChart
 
         /// <summary>
         /// Rounds a value down to the "nice" number just below it. For 37 the result is 30; for 100
-        /// it is 90, because the candidate must be strictly exceeded first. Negative values are
+        /// it is 90, because a candidate that reaches the value ends the search. Negative values are
         /// pushed further from zero: -37 gives -40. Anything out of range gives ScaleMinimum.
         /// </summary>
         private static double GetSmallestScaleValue(double value)
@@ -607,15 +615,15 @@ namespace PELBEZA.Controls.LineChart
             {
                 double jStep;
                 double jValue;
-                // jPrevious holds the last candidate not greater than the value. It starts at 0 so
-                // that a value between 1 and 2 returns 1.
+                // jPrevious holds the last candidate below the value. It starts at 0 so that a value
+                // between 1 and 2 returns 1.
                 double jPrevious = 0;
                 for (jStep = 1; jStep < ScaleMaximum; jStep *= 10)
                 {
                     jValue = jStep;
                     for (int jIndex = 0; jIndex < 10; jIndex++)
                     {
-                        if (jValue > value)
+                        if (jValue >= value)
                             return jPrevious;
 
                         jPrevious = jValue;
@@ -865,9 +873,7 @@ namespace PELBEZA.Controls.LineChart
             jGreatest = double.NaN;
 
             GetVerticalLimitValues(out jSmallest, out jGreatest);
-            // The guard tests the collection, not the axis argument. A null axis therefore throws
-            // here.
-            if (VerticalAxis != null)
+            if (axis != null)
                 switch (axis.SizeOptions)
                 {
                     case LineChartAxisScaleOption.Manually:
@@ -1298,8 +1304,8 @@ namespace PELBEZA.Controls.LineChart
 
             pRenderThread.Enqueue(new LineChartRenderThread.RenderCommand(LinesBitmapRenderCore, RenderCommandKind.Resize, jFrom, jTo));
 
-            // A new Image is created on every rebuild. ClearChartControls does not track it, so
-            // older images remain on the canvas.
+            // A new Image is created on every rebuild. It is recorded with the other chart
+            // controls, so ClearChartControls removes the old one.
             impLines = new System.Windows.Controls.Image();
             impLines.Width = jTo.X - jFrom.X;
             impLines.Height = jTo.Y - jFrom.Y;
@@ -1312,6 +1318,7 @@ namespace PELBEZA.Controls.LineChart
             Canvas.SetLeft(impLines, jFrom.X);
             Canvas.SetTop(impLines, jFrom.Y);
             pOutputCanvas.Children.Add(impLines);
+            pChartCtrlItems.Add(impLines);
 
             // Each handler is removed before it is added again, so repeated rebuilds attach it
             // exactly once.

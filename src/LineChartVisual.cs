@@ -413,11 +413,11 @@ namespace PELBEZA.Controls.LineChart
         public Point ConvertToChartPoint(LineChartAxis HorizontalAxis, LineChartAxis VerticalAxis, double width, double height, Point p)
         {
             // Linear mapping. On an axis from 0 to 10 with width 200, x = 2.5 maps to 50. Y is
-            // flipped because bitmap rows run downward, and the flip uses bitmap_Height. With
+            // flipped because bitmap rows run downward, and the flip uses height. With
             // height 100 and a 0 to 10 axis, y = 0 maps to 99 and y = 5 maps to 49. When Maximum
             // equals Minimum the double division gives infinity or NaN.
             double x_Chart = ((p.X - HorizontalAxis.Minimum) / (HorizontalAxis.Maximum - HorizontalAxis.Minimum)) * width;
-            double y_Chart = this.bitmap_Height - ((p.Y - VerticalAxis.Minimum) / (VerticalAxis.Maximum - VerticalAxis.Minimum)) * height - 1;
+            double y_Chart = height - ((p.Y - VerticalAxis.Minimum) / (VerticalAxis.Maximum - VerticalAxis.Minimum)) * height - 1;
             return new Point(x_Chart, y_Chart);
         }
         /// <summary>
