@@ -326,6 +326,7 @@ namespace PELBEZA.Controls.LineChart
             // uses the new size.
             pRenderThread.Enqueue(new LineChartRenderThread.RenderCommand(LinesBitmapRenderCore, RenderCommandKind.Resize, jTopLeft, jBottomRight));
             pRenderThread.Enqueue(new LineChartRenderThread.RenderCommand(LinesBitmapRenderCore, RenderCommandKind.UpdateRender));
+            LastRefreshRunTime = System.DateTime.Now - jStart;
         }
         /// <summary>
         /// Uses the canvas size, so it must not be called before OnApplyTemplate has found the
@@ -453,6 +454,13 @@ namespace PELBEZA.Controls.LineChart
             }
         }
         /// <summary>
+        /// Called by LineChartItem when the points of one of its series change.
+        /// </summary>
+        internal void EnqueueRender(RenderCommandKind kind)
+        {
+            pRenderThread.Enqueue(new LineChartRenderThread.RenderCommand(LinesBitmapRenderCore, kind));
+        }
+        /// <summary>
         /// Behandelt alle Werte/Bereiche die bei X- und Y-Achse Min/Max setzen hat.
         /// Diese Methode soll wiederverwendbar sein!
         /// </summary>
@@ -461,11 +469,11 @@ namespace PELBEZA.Controls.LineChart
         private void item_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // The property name is compared case-insensitively. A visibility change refits the
-            // axes before the chart is redrawn.
+            // axes before the chart is redrawn, which waits for Loaded.
             if (String.Compare(e.PropertyName, "ISVisible", true) == 0)
             {
                 RefreshAxisScalar();
-                Refresh();
+                RefreshIfFast();
             }
         }
         /// <summary>

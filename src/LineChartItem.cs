@@ -7,6 +7,7 @@ using System.Windows.Media;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using PELBEZA.Controls.LineChart.Task;
 
 namespace PELBEZA.Controls.LineChart
 {
@@ -291,6 +292,7 @@ namespace PELBEZA.Controls.LineChart
                 this.LineChart.UpdateVerticalAxisSize(this.VerticalAxis);
 
                 this.isInvalidate = true;
+                this.LineChart.EnqueueRender(RenderCommandKind.UpdateRender);
             }
             finally
             {
@@ -340,6 +342,8 @@ namespace PELBEZA.Controls.LineChart
                 }
 
                 this.isInvalidate = true;
+                if (this.LineChart != null)
+                    this.LineChart.EnqueueRender(RenderCommandKind.UpdateRender);
             }
             finally
             {
@@ -362,6 +366,8 @@ namespace PELBEZA.Controls.LineChart
                 GreatestYValue = double.NaN;
 
                 this.isInvalidate = true;
+                if (this.LineChart != null)
+                    this.LineChart.EnqueueRender(RenderCommandKind.RefreshRender);
             }
             finally
             {
@@ -443,6 +449,7 @@ namespace PELBEZA.Controls.LineChart
                 }
 
                 this.isInvalidate = true;
+                this.LineChart.EnqueueRender(RenderCommandKind.RefreshRender);
             }
             finally
             {
