@@ -574,7 +574,8 @@ namespace PELBEZA.Controls.LineChart
         /// <summary>
         /// Rounds a value up to the next "nice" number of the form k·10^n (k = 1..10). The result
         /// is strictly greater than the input. For example, 37 gives 40, 100 gives 200 and 0.5
-        /// gives 1. Negative input and input beyond the scale range fall through to ScaleMaximum.
+        /// gives 1. Negative input mirrors GetSmallestScaleValue: -37 gives -30. Input beyond the
+        /// scale range falls through to ScaleMaximum.
         /// </summary>
         private static double GetGreatestScaleValue(double value)
         {
@@ -604,6 +605,8 @@ namespace PELBEZA.Controls.LineChart
             }
             else if ((value >= 0) && (value < 1))
                 return 1;
+            else if (value < 0)
+                return -GetSmallestScaleValue(-value);
             return ScaleMaximum;
         }
 
@@ -666,10 +669,9 @@ namespace PELBEZA.Controls.LineChart
         }
 
         /// <summary>
-        /// Returns the first multiple of |step| strictly above a non-negative value. For value 23
-        /// and step 10 the result is 30; for value 20 and step 10 it is also 30. For a negative
-        /// value the loop steps further below it: -23 with step 10 gives -30. Both minimum and
-        /// maximum are computed with this method, so the minimum also moves one step outward.
+        /// Returns the first multiple of |step| strictly above the value. For value 23 and step 10
+        /// the result is 30; for value 20 and step 10 it is also 30; -23 gives -20. The minimum is
+        /// the negated result for the negated value, so it lies strictly below the data.
         /// </summary>
         private static double GetGreatestScaleValueFixedSteps(double value, double step)
         {
@@ -699,10 +701,10 @@ namespace PELBEZA.Controls.LineChart
             else
                 do
                 {
-                    jCount += 1;
                     jValue = -(jCount * jStep);
+                    jCount -= 1;
                 }
-                while (jValue < LineChart.ScaleMaximum && jValue >= value);
+                while (jValue > LineChart.ScaleMinimum && jValue <= value);
 
             return jValue;
         }
@@ -776,7 +778,7 @@ namespace PELBEZA.Controls.LineChart
                     case LineChartAxisScaleOption.AutoEnlargement:
                         jMinimum = LineChart.GetSmallestScaleValue(jSmallest);
                         jMaximum = LineChart.GetGreatestScaleValue(jGreatest);
-                        if (!double.IsNaN(jMinimum) && !double.IsNaN(jMaximum))
+                        if (!double.IsNaN(jSmallest) && !double.IsNaN(jGreatest))
                         {
                             // Equal bounds would make the axis zero-wide, and Refresh skips
                             // drawing in that case. Widening by 10 keeps the chart drawable.
@@ -802,11 +804,10 @@ namespace PELBEZA.Controls.LineChart
                         break;
 
                     case LineChartAxisScaleOption.AutoEnlargementRound:
-                        // Ceiling of the minimum and floor of the maximum can cut off fractional
-                        // data at both ends. For data from 1.2 to 8.7 with offset 2, the range
-                        // becomes 2..10.
-                        jMinimum = Math.Ceiling(jSmallest);
-                        jMaximum = Math.Floor(jGreatest) + axis.EnlargementOffset;
+                        // Floor of the minimum and ceiling of the maximum keep fractional data
+                        // inside. For data from 1.2 to 8.7 with offset 2, the range becomes 1..11.
+                        jMinimum = Math.Floor(jSmallest);
+                        jMaximum = Math.Ceiling(jGreatest) + axis.EnlargementOffset;
                         if (!double.IsNaN(jMinimum) && !double.IsNaN(jMaximum))
                         {
                             if (jMinimum == jMaximum)
@@ -850,7 +851,7 @@ namespace PELBEZA.Controls.LineChart
                         break;
 
                     case LineChartAxisScaleOption.AutoEnlargementFixedStepLength:
-                        jMinimum = LineChart.GetGreatestScaleValueFixedSteps(jSmallest, axis.MajorStepLength);
+                        jMinimum = -LineChart.GetGreatestScaleValueFixedSteps(-jSmallest, axis.MajorStepLength);
                         jMaximum = LineChart.GetGreatestScaleValueFixedSteps(jGreatest, axis.MajorStepLength);
                         if (!double.IsNaN(jMinimum) && !double.IsNaN(jMaximum))
                         {
@@ -890,7 +891,7 @@ namespace PELBEZA.Controls.LineChart
                     case LineChartAxisScaleOption.AutoEnlargement:
                         jMinimum = LineChart.GetSmallestScaleValue(jSmallest);
                         jMaximum = LineChart.GetGreatestScaleValue(jGreatest);
-                        if (!double.IsNaN(jMinimum) && !double.IsNaN(jMaximum))
+                        if (!double.IsNaN(jSmallest) && !double.IsNaN(jGreatest))
                         {
                             if (jMinimum == jMaximum)
                                 jMaximum += 10;
@@ -909,8 +910,8 @@ namespace PELBEZA.Controls.LineChart
                         break;
 
                     case LineChartAxisScaleOption.AutoEnlargementRound:
-                        jMinimum = Math.Ceiling(jSmallest);
-                        jMaximum = Math.Floor(jGreatest);
+                        jMinimum = Math.Floor(jSmallest);
+                        jMaximum = Math.Ceiling(jGreatest);
                         if (!double.IsNaN(jMinimum) && !double.IsNaN(jMaximum))
                         {
                             // Identical rounded bounds would give a zero-height axis. Adding 10
@@ -932,7 +933,7 @@ namespace PELBEZA.Controls.LineChart
                         break;
 
                     case LineChartAxisScaleOption.AutoEnlargementFixedStepLength:
-                        jMinimum = LineChart.GetGreatestScaleValueFixedSteps(jSmallest, axis.MajorStepLength);
+                        jMinimum = -LineChart.GetGreatestScaleValueFixedSteps(-jSmallest, axis.MajorStepLength);
                         jMaximum = LineChart.GetGreatestScaleValueFixedSteps(jGreatest, axis.MajorStepLength);
                         if (!double.IsNaN(jMinimum) && !double.IsNaN(jMaximum))
                         {
@@ -1413,7 +1414,7 @@ namespace PELBEZA.Controls.LineChart
                     }
                     // Only a dirty rectangle makes WPF present the changed back buffer. It must be
                     // added before Unlock.
-                    pImageSource.AddDirtyRect(new System.Windows.Int32Rect(0, 0, (int)(pImageSource.Width) - 1, (int)(pImageSource.Height) - 1));
+                    pImageSource.AddDirtyRect(new System.Windows.Int32Rect(0, 0, (int)(pImageSource.Width), (int)(pImageSource.Height)));
                     pImageSource.Unlock();
                 }
 

@@ -309,6 +309,18 @@ namespace PELBEZA.Controls.LineChart
                 this.pCountBeforeAdd = this.Count;
                 this.pItems.AddRange(items);
                 // Werte neu berechnen;
+                // The added points are read back from pItems, so items is enumerated only once.
+                foreach (Point item in this.pItems.Skip(this.pCountBeforeAdd))
+                {
+                    if ((double.IsNaN(SmallestXValue)) || (item.X < SmallestXValue))
+                        SmallestXValue = item.X;
+                    if ((double.IsNaN(GreatestXValue)) || (item.X > GreatestXValue))
+                        GreatestXValue = item.X;
+                    if ((double.IsNaN(SmallestYValue)) || (item.Y < SmallestYValue))
+                        SmallestYValue = item.Y;
+                    if ((double.IsNaN(GreatestYValue)) || (item.Y > GreatestYValue))
+                        GreatestYValue = item.Y;
+                }
                 if ((this.HorizontalAxis != null) && (this.VerticalAxis != null))
                 {
                     try
@@ -317,19 +329,6 @@ namespace PELBEZA.Controls.LineChart
                         // them even if an update throws.
                         HorizontalAxis.BeginEventLock();
                         VerticalAxis.BeginEventLock();
-                        // items is enumerated a second time here, so it must give the same
-                        // sequence again.
-                        foreach (Point item in items)
-                        {
-                            if ((double.IsNaN(SmallestXValue)) || (item.X < SmallestXValue))
-                                SmallestXValue = item.X;
-                            if ((double.IsNaN(GreatestXValue)) || (item.X > GreatestXValue))
-                                GreatestXValue = item.X;
-                            if ((double.IsNaN(SmallestYValue)) || (item.Y < SmallestYValue))
-                                SmallestYValue = item.Y;
-                            if ((double.IsNaN(GreatestYValue)) || (item.Y > GreatestYValue))
-                                GreatestYValue = item.Y;
-                        }
                         this.LineChart.pCountBeforeAdd = this.pCountBeforeAdd;
                         this.LineChart.UpdateHorizontalAxisSize(this.HorizontalAxis);
                         this.LineChart.UpdateVerticalAxisSize(this.VerticalAxis);

@@ -245,9 +245,12 @@ namespace PELBEZA.Controls.LineChart
 
             this.pImageRect = new Rect((double)bitmap_X,(double)bitmap_Y,(double)bitmap_Width,(double)bitmap_Height);
      
-            // The field is replaced under the same lock that Render holds while it draws.
+            // The field is replaced under the same lock that Render holds while it draws. The old
+            // bitmap is released, since nothing reads it any more.
             lock (this.SyncRoot)
             {
+                if (this.pImageSource1 != null)
+                    this.pImageSource1.Dispose();
                 this.pImageSource1 = new System.Drawing.Bitmap(bitmap_Width, bitmap_Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
             }
             // The new bitmap starts transparent. The indices were reset above, so the next Render
@@ -364,12 +367,6 @@ namespace PELBEZA.Controls.LineChart
                     chartItemIndex++;
                 }
 
-                if (g != null)
-                {
-                    g.Dispose();
-                    g = null;
-                }
-
                                 
                 pLastRenderTime = System.DateTime.Now;
             }
@@ -378,6 +375,11 @@ namespace PELBEZA.Controls.LineChart
             }
             finally
             {
+                if (g != null)
+                {
+                    g.Dispose();
+                    g = null;
+                }
                 System.Threading.Monitor.Exit(this.SyncRoot);
             }           
         }
@@ -392,12 +394,13 @@ namespace PELBEZA.Controls.LineChart
             {
                 System.Threading.Thread.Sleep(2);
             }
-            if (StaticRenderUpdated != null)
+            EventHandler handler = StaticRenderUpdated;
+            if (handler != null)
             {
                 // Resetting before and after the handlers means the 10 ms gap counts from the
                 // moment the handlers finish.
                 this.swRenderUpdateEventFire.Reset();
-                StaticRenderUpdated(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
                 this.swRenderUpdateEventFire.Reset();
             }                                       
         }
@@ -412,12 +415,13 @@ namespace PELBEZA.Controls.LineChart
         #region Convert, Check, IVP Operations
         public Point ConvertToChartPoint(LineChartAxis HorizontalAxis, LineChartAxis VerticalAxis, double width, double height, Point p)
         {
-            // Linear mapping. On an axis from 0 to 10 with width 200, x = 2.5 maps to 50. Y is
-            // flipped because bitmap rows run downward, and the flip uses height. With
-            // height 100 and a 0 to 10 axis, y = 0 maps to 99 and y = 5 maps to 49. When Maximum
+            // Linear mapping onto the pixels 0 to size - 1, so both axis ends stay inside the
+            // bitmap. On an axis from 0 to 10 with width 201, x = 2.5 maps to 50. Y is flipped
+            // because bitmap rows run downward, and the flip uses height. With height 101 and a 0
+            // to 10 axis, y = 0 maps to 100, y = 5 maps to 50 and y = 10 maps to 0. When Maximum
             // equals Minimum the double division gives infinity or NaN.
-            double x_Chart = ((p.X - HorizontalAxis.Minimum) / (HorizontalAxis.Maximum - HorizontalAxis.Minimum)) * width;
-            double y_Chart = height - ((p.Y - VerticalAxis.Minimum) / (VerticalAxis.Maximum - VerticalAxis.Minimum)) * height - 1;
+            double x_Chart = ((p.X - HorizontalAxis.Minimum) / (HorizontalAxis.Maximum - HorizontalAxis.Minimum)) * (width - 1);
+            double y_Chart = height - ((p.Y - VerticalAxis.Minimum) / (VerticalAxis.Maximum - VerticalAxis.Minimum)) * (height - 1) - 1;
             return new Point(x_Chart, y_Chart);
         }
         /// <summary>
@@ -507,9 +511,16 @@ namespace PELBEZA.Controls.LineChart
                     for (int i = 0; i < e.NewItems.Count; i++)
                     {
                         // Adds one entry per new series at NewStartingIndex, keeping the list
-                        // aligned with Items. No other collection action is handled here.
+                        // aligned with Items. Remove and Reset take entries out the same way.
                         this.pCurrentPointIndex.Insert(e.NewStartingIndex, 1);
                     }
+                    break;
+                case NotifyCollectionChangedAction.Remove:
+                    for (int i = 0; i < e.OldItems.Count; i++)
+                        this.pCurrentPointIndex.RemoveAt(e.OldStartingIndex);
+                    break;
+                case NotifyCollectionChangedAction.Reset:
+                    this.pCurrentPointIndex.Clear();
                     break;
             }
         }

@@ -8,8 +8,8 @@ using PELBEZA.Controls.LineChart.Task;
 namespace PELBEZA.Controls.LineChart
 {
     /// <summary>
-    /// A list-backed queue that holds at most one command per kind. Enqueue drops the earlier
-    /// command of the same kind and appends the new one at the end.
+    /// A list-backed queue that holds at most one command per kind and source. Enqueue drops the
+    /// earlier command of the same kind for the same source and appends the new one at the end.
     /// </summary>
     internal class RenderCommandThreadQueue : IEnumerable<LineChartRenderThread.RenderCommand>
     {
@@ -71,9 +71,12 @@ namespace PELBEZA.Controls.LineChart
         }
         public void Enqueue(LineChartRenderThread.RenderCommand item)
         {
-            // Replacing the command moves its kind to the back of the queue. The removal and the
-            // append take the lock separately.
-            var t = GetFirst(item.Command);
+            // Replacing the command moves its kind to the back of the queue. Commands of other
+            // sources stay, since every chart shares this queue. The removal and the append take
+            // the lock separately.
+            LineChartRenderThread.RenderCommand t;
+            lock (syncRoot)
+                t = internalQueue.Find(i => i.Command == item.Command && i.Source == item.Source);
             if (t != null)
             {
                 lock (syncRoot)

@@ -34,14 +34,14 @@ namespace PELBEZA.Controls.LineChart
 
     #region IList<T> Members
     /// <summary>
-    /// Reads are not locked, so a read may overlap a write from another thread; only writers are
-    /// serialised against each other.
+    /// Reads take the same lock as writes, so a read never sees a write half done.
     /// </summary>
     public T this[int index]
     {
       get
       {
-        return list[index];
+        lock (syncRoot)
+          return list[index];
       }
       set
       {
@@ -105,12 +105,14 @@ namespace PELBEZA.Controls.LineChart
     
     public bool Contains(T item)
     {
-      return list.Contains(item);
+      lock (syncRoot)
+        return list.Contains(item);
     }
 
     public int IndexOf(T item)
     {
-      return list.IndexOf(item);
+      lock (syncRoot)
+        return list.IndexOf(item);
     }
 
     public void Insert(int index, T item)
@@ -126,7 +128,8 @@ namespace PELBEZA.Controls.LineChart
     /// <param name="arrayIndex">start index of the array.</param>
     public void CopyTo(T[] array, int arrayIndex)
     {
-      list.CopyTo(array, arrayIndex);
+      lock (syncRoot)
+        list.CopyTo(array, arrayIndex);
     }
 
     /// <summary>
@@ -134,26 +137,26 @@ namespace PELBEZA.Controls.LineChart
     /// </summary>
     public T[] ToArray()
     {
-      // The snapshot is taken without the lock, so it may miss a write that is in progress.
-      return list.ToArray();
+      lock (syncRoot)
+        return list.ToArray();
     }
     #endregion
 
     #region IEnumerable<T> Members
     /// <summary>
-    /// The enumerator walks the live list without a lock; a write from another thread during
-    /// enumeration makes the List enumerator throw.
+    /// The enumerator walks a snapshot, so writes from another thread during enumeration do not
+    /// disturb it.
     /// </summary>
     public IEnumerator<T> GetEnumerator()
     {
-      return list.GetEnumerator();
+      return ((IEnumerable<T>)ToArray()).GetEnumerator();
     }
     #endregion
 
     #region IEnumerable Members
     IEnumerator IEnumerable.GetEnumerator()
     {
-      return list.GetEnumerator();
+      return GetEnumerator();
     }
     #endregion
     #region Private variables

@@ -83,14 +83,18 @@ namespace PELBEZA.Controls.LineChart.Task
 
         /// <summary>
         /// Queues the command and starts the worker when auto-start is on and none is running.
-        /// Start does nothing while a thread object exists.
+        /// Start does nothing while a thread object exists. The check holds pThreadRoot, which the
+        /// leaving worker holds while it clears its state and looks at the queue once more.
         /// </summary>
         public void Enqueue(RenderCommand command)
         {
             CommandQueue.Enqueue(command);
-            if (this.EnableAutoStart && !this.IsRunning)
+            lock (pThreadRoot)
             {
-                this.Start();
+                if (this.EnableAutoStart && !this.IsRunning)
+                {
+                    this.Start();
+                }
             }
         }
 
@@ -326,18 +330,24 @@ namespace PELBEZA.Controls.LineChart.Task
             }
             catch (Exception exception)
             {
-                // An exception from any render item ends the worker. Commands still queued stay
-                // there until the worker runs again.
+                // An exception from any render item ends the worker. Commands still queued start
+                // the next worker from the finally block.
                 pLastTaskError = new TaskError("[LineChartRenderThread] Unerwartete Ausnahme, der Prozess wurde abgebrochen.", exception);
                 OnError(null, EventArgs.Empty);
             }
             finally
             {
                 // End is raised after normal exit and after Error. pThread is still set here, so a
-                // Start called from an End handler does nothing.
+                // Start called from an End handler does nothing. A command queued while the worker
+                // was leaving starts the next worker.
                 OnEnd(null, EventArgs.Empty);
-                isRunning = false;
-                pThread = null;
+                lock (pThreadRoot)
+                {
+                    isRunning = false;
+                    pThread = null;
+                    if (CommandQueue.Count != 0 && !doStop && ((LineChartRenderThread)args).EnableAutoStart)
+                        ((LineChartRenderThread)args).Start();
+                }
             }
         }
 

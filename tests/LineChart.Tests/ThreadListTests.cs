@@ -28,5 +28,27 @@ namespace LineChart.Tests
 
       Assert.Equal(2 * jPerThread, jList.Count);
     }
+
+    [Fact]
+    public void Enumeration_WhileAnotherThreadAddsDoesNotThrow()
+    {
+      ThreadList<int> jList = new ThreadList<int>();
+      bool jDone = false;
+      Thread jWriter = new Thread(() =>
+      {
+        for (int i = 0; i < 200000; i++)
+          jList.Add(i);
+        Volatile.Write(ref jDone, true);
+      });
+
+      jWriter.Start();
+      while (!Volatile.Read(ref jDone))
+      {
+        int jCount = 0;
+        foreach (int jItem in jList)
+          Assert.Equal(jCount++, jItem);
+      }
+      jWriter.Join();
+    }
   }
 }
