@@ -83,8 +83,8 @@ namespace PELBEZA.Controls.LineChart
             ChartWidthProperty = DependencyProperty.Register("ChartWidth", typeof(double), typeof(LineChart), new FrameworkPropertyMetadata(800d));
             ChartHeightProperty = DependencyProperty.Register("ChartHeight", typeof(double), typeof(LineChart), new FrameworkPropertyMetadata(600d));
             LastRefreshRunTimeProperty = DependencyProperty.Register("LastRefreshRunTime", typeof(TimeSpan), typeof(LineChart), new FrameworkPropertyMetadata(default(TimeSpan)));
-            HorizontalAxisScalarItemTemplateProperty = DependencyProperty.Register("HorizontalAxisScalarItemTemplate", typeof(DataTemplate), typeof(LineChart), new FrameworkPropertyMetadata((PropertyChangedCallback)null));
-            VerticalAxisScalarItemTemplateProperty = DependencyProperty.Register("VerticalAxisScalarItemTemplate", typeof(DataTemplate), typeof(LineChart), new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+            HorizontalAxisScalarItemTemplateProperty = DependencyProperty.Register("HorizontalAxisScalarItemTemplate", typeof(DataTemplate), typeof(LineChart), new FrameworkPropertyMetadata(null));
+            VerticalAxisScalarItemTemplateProperty = DependencyProperty.Register("VerticalAxisScalarItemTemplate", typeof(DataTemplate), typeof(LineChart), new FrameworkPropertyMetadata(null));
             DefaultStyleKeyProperty.OverrideMetadata(typeof(LineChart), new FrameworkPropertyMetadata(typeof(LineChart)));
         }
 
@@ -1527,8 +1527,7 @@ namespace PELBEZA.Controls.LineChart
                     case MouseOperationState.SelectHorizontalAxisRange:
                         // The width can be negative when the mouse moves left of the start point.
                         // Rectangle.Width then throws, and the surrounding catch swallows it.
-                        var jWidth = pActualMousePosition.X - pAxisRangeSelectionBegin.X;
-                        pRact_AxisRangeSelection.Width = jWidth;
+                        pRact_AxisRangeSelection.Width = pActualMousePosition.X - pAxisRangeSelectionBegin.X;
                         break;
                     default:
                         break;

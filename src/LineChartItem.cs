@@ -127,9 +127,7 @@ namespace PELBEZA.Controls.LineChart
         {
             get
             {
-                bool _retValue;                
-                _retValue = isInvalidate;
-                return _retValue;
+                return isInvalidate;
             }
         }
 
@@ -252,7 +250,7 @@ namespace PELBEZA.Controls.LineChart
             {
                 Monitor.Enter(this.syncRoot);
                 if (count > this.Count)
-                    throw new ArgumentOutOfRangeException("count", (object)count, string.Format("Die übergebene Anzahl {0} ist größer als die gespeicherte Anzaghl {1} an Daten.", count, this.Count));
+                    throw new ArgumentOutOfRangeException("count", count, string.Format("Die übergebene Anzahl {0} ist größer als die gespeicherte Anzaghl {1} an Daten.", count, this.Count));
                 // The newest point goes to array[0]. With Count 5 and count 3: array[0]=p4,
                 // array[1]=p3, array[2]=p2.
                 for (int i = count - 1; i >= 0; i--)

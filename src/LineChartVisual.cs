@@ -50,9 +50,7 @@ namespace PELBEZA.Controls.LineChart
         {
             get
             {
-                Drawing.Bitmap bmp = null;
-                bmp = this.pImageSource1;
-                return bmp;
+                return this.pImageSource1;
             }
         }
         /// <summary>
@@ -62,9 +60,7 @@ namespace PELBEZA.Controls.LineChart
         {
             get
             {
-                int r;
-                r = this.bitmap_X;
-                return r;
+                return this.bitmap_X;
             }
         }
         /// <summary>
@@ -74,9 +70,7 @@ namespace PELBEZA.Controls.LineChart
         {
             get
             {
-                int r;
-                r = this.bitmap_Y;
-                return r;
+                return this.bitmap_Y;
             }
         }
         /// <summary>
@@ -86,9 +80,7 @@ namespace PELBEZA.Controls.LineChart
         {
             get
             {
-                int r;
-                r = this.bitmap_Width;
-                return r;
+                return this.bitmap_Width;
             }
         }
         /// <summary>
@@ -98,9 +90,7 @@ namespace PELBEZA.Controls.LineChart
         {
             get
             {
-                int r;
-                r = this.bitmap_Height;
-                return r;
+                return this.bitmap_Height;
             }
         }
        
@@ -132,9 +122,7 @@ namespace PELBEZA.Controls.LineChart
         {
             get
             {
-                bool _retValue;
-                _retValue = pIsInvalidate;
-                return _retValue;
+                return pIsInvalidate;
             }
         }
 
@@ -151,7 +139,7 @@ namespace PELBEZA.Controls.LineChart
         /// </summary>
         public object SyncRoot
         {
-            get { return pSyncRoot; ; }
+            get { return pSyncRoot; }
         }
         #endregion
         #endregion
@@ -243,7 +231,7 @@ namespace PELBEZA.Controls.LineChart
             this.bitmap_X = Convert.ToInt32(p1.X);
             this.bitmap_Y = Convert.ToInt32(p1.Y);
 
-            this.pImageRect = new Rect((double)bitmap_X,(double)bitmap_Y,(double)bitmap_Width,(double)bitmap_Height);
+            this.pImageRect = new Rect(bitmap_X,bitmap_Y,bitmap_Width,bitmap_Height);
      
             // The field is replaced under the same lock that Render holds while it draws. The old
             // bitmap is released, since nothing reads it any more.

@@ -132,8 +132,7 @@ namespace PELBEZA.Controls.LineChart.Task
         {
             get
             {
-                bool flag = isRunning;
-                return flag;
+                return isRunning;
             }
         }
 
@@ -171,8 +170,7 @@ namespace PELBEZA.Controls.LineChart.Task
         {
             get
             {
-                bool flag = this.pEnableAutoStart;
-                return flag;
+                return this.pEnableAutoStart;
             }
             set
             {
@@ -369,8 +367,7 @@ namespace PELBEZA.Controls.LineChart.Task
             {
                 get
                 {
-                    string str = this.pMessage;
-                    return str;
+                    return this.pMessage;
                 }
             }
 
@@ -378,8 +375,7 @@ namespace PELBEZA.Controls.LineChart.Task
             {
                 get
                 {
-                    Exception exception = this.pException;
-                    return exception;
+                    return this.pException;
                 }
             }
         }
