@@ -57,7 +57,7 @@ namespace PELBEZA.Controls.LineChart
         private readonly LineChartRenderThread pRenderThread = new LineChartRenderThread();
         private Point pActualMousePosition = new Point();
         private Point pLastMousePosition = new Point();
-        private Rectangle pRact_AxisRangeSelection = new Rectangle();
+        private Rectangle pRect_AxisRangeSelection = new Rectangle();
         private Point pAxisRangeSelectionBegin = new Point();
         private Point pAxisRangeSelectionEnd = new Point();
 
@@ -1345,7 +1345,7 @@ namespace PELBEZA.Controls.LineChart
         /// 
         /// kombinationen die verboten sind, ergeben true
         /// </summary>
-        internal bool IsVertivalAxisStepCountValid(int count)
+        internal bool IsVerticalAxisStepCountValid(int count)
         {
             double jMaxElementHeight;
             ContentControl jControlElement;
@@ -1527,7 +1527,7 @@ namespace PELBEZA.Controls.LineChart
                     case MouseOperationState.SelectHorizontalAxisRange:
                         // The width can be negative when the mouse moves left of the start point.
                         // Rectangle.Width then throws, and the surrounding catch swallows it.
-                        pRact_AxisRangeSelection.Width = pActualMousePosition.X - pAxisRangeSelectionBegin.X;
+                        pRect_AxisRangeSelection.Width = pActualMousePosition.X - pAxisRangeSelectionBegin.X;
                         break;
                     default:
                         break;
@@ -1548,13 +1548,13 @@ namespace PELBEZA.Controls.LineChart
                         // offset plus the mouse X within the image.
                         pAxisRangeSelectionBegin = pActualMousePosition;
                         pAxisRangeSelectionEnd = pAxisRangeSelectionBegin;
-                        pRact_AxisRangeSelection.Width = 1;
-                        pRact_AxisRangeSelection.Height = impLines.Height;
-                        Canvas.SetLeft(pRact_AxisRangeSelection, Canvas.GetLeft(impLines) + pAxisRangeSelectionBegin.X);
-                        Canvas.SetTop(pRact_AxisRangeSelection, Canvas.GetTop(impLines));
+                        pRect_AxisRangeSelection.Width = 1;
+                        pRect_AxisRangeSelection.Height = impLines.Height;
+                        Canvas.SetLeft(pRect_AxisRangeSelection, Canvas.GetLeft(impLines) + pAxisRangeSelectionBegin.X);
+                        Canvas.SetTop(pRect_AxisRangeSelection, Canvas.GetTop(impLines));
 
-                        if (!pOutputCanvas.Children.Contains(pRact_AxisRangeSelection))
-                            pOutputCanvas.Children.Add(pRact_AxisRangeSelection);
+                        if (!pOutputCanvas.Children.Contains(pRect_AxisRangeSelection))
+                            pOutputCanvas.Children.Add(pRect_AxisRangeSelection);
 
                         break;
                     default:
@@ -1573,7 +1573,7 @@ namespace PELBEZA.Controls.LineChart
                         break;
                     case MouseOperationState.SelectHorizontalAxisRange:
                         pAxisRangeSelectionEnd = pActualMousePosition;
-                        pOutputCanvas.Children.Remove(pRact_AxisRangeSelection);
+                        pOutputCanvas.Children.Remove(pRect_AxisRangeSelection);
                         pOutputCanvas.Cursor = Cursors.Arrow;
                         // The state returns to None before the range is applied, so the zoom is a
                         // one-shot operation.
@@ -1616,9 +1616,9 @@ namespace PELBEZA.Controls.LineChart
         void InitRangeSelection()
         {
             BrushConverter jconvert = new BrushConverter();
-            pRact_AxisRangeSelection.Stroke = Brushes.Blue;
-            pRact_AxisRangeSelection.StrokeThickness = 1;
-            pRact_AxisRangeSelection.Fill = jconvert.ConvertFromString("#65004BF2") as SolidColorBrush;
+            pRect_AxisRangeSelection.Stroke = Brushes.Blue;
+            pRect_AxisRangeSelection.StrokeThickness = 1;
+            pRect_AxisRangeSelection.Fill = jconvert.ConvertFromString("#65004BF2") as SolidColorBrush;
         }
 
 
@@ -1637,7 +1637,7 @@ namespace PELBEZA.Controls.LineChart
         public void CancelSelectHorizontalAxisRange()
         {
             pActualMouseOperationState = MouseOperationState.None;
-            pOutputCanvas.Children.Remove(pRact_AxisRangeSelection);
+            pOutputCanvas.Children.Remove(pRect_AxisRangeSelection);
             pOutputCanvas.Cursor = Cursors.Arrow;
         }
         #endregion

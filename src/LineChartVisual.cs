@@ -31,7 +31,7 @@ namespace PELBEZA.Controls.LineChart
         // Properties und private Felder
         #region Properties
 
-        Drawing.Bitmap pImageSource1 = null;
+        Drawing.Bitmap pImageSource = null;
         
         // Verwaltung von Bitmap-Informationen
         int bitmap_X = 0;
@@ -50,7 +50,7 @@ namespace PELBEZA.Controls.LineChart
         {
             get
             {
-                return this.pImageSource1;
+                return this.pImageSource;
             }
         }
         /// <summary>
@@ -237,9 +237,9 @@ namespace PELBEZA.Controls.LineChart
             // bitmap is released, since nothing reads it any more.
             lock (this.SyncRoot)
             {
-                if (this.pImageSource1 != null)
-                    this.pImageSource1.Dispose();
-                this.pImageSource1 = new System.Drawing.Bitmap(bitmap_Width, bitmap_Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+                if (this.pImageSource != null)
+                    this.pImageSource.Dispose();
+                this.pImageSource = new System.Drawing.Bitmap(bitmap_Width, bitmap_Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
             }
             // The new bitmap starts transparent. The indices were reset above, so the next Render
             // fills it with all points.
@@ -255,10 +255,10 @@ namespace PELBEZA.Controls.LineChart
             Drawing.Graphics g = null;
             Drawing.Bitmap pSourceImage = null;
 
-            if (this.pImageSource1 == null)
+            if (this.pImageSource == null)
                 return;
 
-            pSourceImage = this.pImageSource1;
+            pSourceImage = this.pImageSource;
 
             try
             {
@@ -467,9 +467,9 @@ namespace PELBEZA.Controls.LineChart
         {
             Drawing.Graphics g = null;
             Drawing.Bitmap pSourceImage = null;
-            if (this.pImageSource1 == null)
+            if (this.pImageSource == null)
                 return;
-            pSourceImage = this.pImageSource1;
+            pSourceImage = this.pImageSource;
             try
             {
                 // Same lock as Render, so clearing never overlaps with drawing.

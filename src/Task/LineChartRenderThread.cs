@@ -29,7 +29,7 @@ namespace PELBEZA.Controls.LineChart.Task
         private volatile bool pEnableAutoStart = true;
         private static Thread pThread = null;
         private static readonly RenderCommandThreadQueue CommandQueue = new RenderCommandThreadQueue();
-        private static readonly ThreadList<IRenderItem> RegistredRenderItems = new ThreadList<IRenderItem>();
+        private static readonly ThreadList<IRenderItem> RegisteredRenderItems = new ThreadList<IRenderItem>();
 
         /// <summary>
         /// The events are static, so a handler added through any instance hears the one shared
@@ -208,11 +208,11 @@ namespace PELBEZA.Controls.LineChart.Task
         /// </summary>
         public void Register(IRenderItem item)
         {
-            if (RegistredRenderItems.Contains(item))
+            if (RegisteredRenderItems.Contains(item))
             {
                 throw new InvalidOperationException("Das IRenderItem-Objekt ist bereits registriert.");
             }
-            RegistredRenderItems.Add(item);
+            RegisteredRenderItems.Add(item);
         }
 
         public void Start()
@@ -243,7 +243,7 @@ namespace PELBEZA.Controls.LineChart.Task
 
         public bool Unregister(IRenderItem item)
         {
-            return RegistredRenderItems.Remove(item);
+            return RegisteredRenderItems.Remove(item);
         }
 
         private static void Run(object args)
@@ -315,7 +315,7 @@ namespace PELBEZA.Controls.LineChart.Task
                         }
                         // Both exits end the thread normally, so End is raised and a later Enqueue
                         // can start a new worker.
-                        if (sleepTime >= Maximum_SleepTime && RegistredRenderItems.Count == 0)
+                        if (sleepTime >= Maximum_SleepTime && RegisteredRenderItems.Count == 0)
                         {
                             return;
                         }
