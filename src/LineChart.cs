@@ -470,7 +470,7 @@ namespace PELBEZA.Controls.LineChart
         {
             // The property name is compared case-insensitively. A visibility change refits the
             // axes before the chart is redrawn, which waits for Loaded.
-            if (String.Compare(e.PropertyName, "ISVisible", true) == 0)
+            if (String.Compare(e.PropertyName, "IsVisible", true) == 0)
             {
                 RefreshAxisScalar();
                 RefreshIfFast();

@@ -171,7 +171,7 @@ namespace PELBEZA.Controls.LineChart
     }
 
     /// <summary>
-    /// Gets or sets the enlargement offset, only used when <see cref="SizeOptions"/> = <see cref="LineChartAxisScaleOption.EnlargeToItems"/>
+    /// Gets or sets the enlargement offset, only used when <see cref="SizeOptions"/> = <see cref="LineChartAxisScaleOption.AutoEnlargementRound"/>
     /// </summary>
     public double EnlargementOffset
     {

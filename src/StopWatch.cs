@@ -5,7 +5,7 @@ namespace PELBEZA.Controls.LineChart
     /// <summary>
     /// 计时器
     /// </summary>
-    public class StopWatch : System.Exception
+    public class StopWatch
     {
         private DateTime startTime;
 
